@@ -49,24 +49,17 @@ namespace KNmPrpleBD.Tests
         }
 
         [Fact]
-        public void ProgramLogin_acepta_y_Generic_responde_en_la_misma_sesion()
+        public void ProgramLogin_acepta_o_rechaza_y_Generic_responde_en_la_misma_sesion()
         {
             KNmPrple _cliente = Conectar();
             object _datos;
             string _error;
+            Assert.Equal(1, _cliente.ProgramLogin(new object[] { "ana", "" }, out _datos, out _error));
+            Assert.Equal("Usuario o clave no válidos", _error);
             Assert.Equal(0, _cliente.ProgramLogin(new object[] { "ana", "clave" }, out _datos, out _error));
             Assert.Equal("ana", ((object[])_datos)[0]);
             Assert.Equal(1, _cliente.Generic(new object[] { "x" }, out _datos));
             Assert.Equal(new object[] { "ana", "", "x" }, (object[])_datos);
-        }
-
-        [Fact]
-        public void ProgramLogin_rechazado_devuelve_1_y_el_texto_del_servidor()
-        {
-            object _datos;
-            string _error;
-            Assert.Equal(1, Conectar().ProgramLogin(new object[] { "ana", "" }, out _datos, out _error));
-            Assert.Equal("Usuario o clave no válidos", _error);
         }
 
         [Fact]
