@@ -565,8 +565,10 @@ namespace KNmPrpleBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // This replaces the channel reference without closing the previous one.
+            // The previous channel is aborted once the new one exists, so its server session ends.
+            IKNmPrpleWCF _anterior = com;
             com = new ServiceWrapper<IKNmPrpleWCF>(valueA, valueB).Channel;
+            if (_anterior != null) ((IClientChannel)_anterior).Abort();
         }
 
         void OnChannelFaulted(object sender, EventArgs e)

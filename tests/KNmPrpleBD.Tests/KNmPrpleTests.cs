@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using AppServer;
@@ -149,6 +150,7 @@ namespace KNmPrpleBD.Tests
             KNmPrple _registros = Ingresar("registros");
             KNmPrple _generic = Ingresar();
             KNmPrple _login = Ingresar();
+            IClientChannel _canalAnterior = (IClientChannel)typeof(KNmPrple).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_sql);
             _host.Close();
             _host = ServidorAplicacion.Abrir(_puerto);
 
@@ -156,6 +158,7 @@ namespace KNmPrpleBD.Tests
             string _error;
             Assert.Equal(0, _sql.EjecutarSQL(new object[] { "select 1" }, out _datos, out _error));
             Assert.Equal("sql", ((object[])_datos)[1]);
+            Assert.Equal(CommunicationState.Closed, _canalAnterior.State);
 
             int _cuenta;
             object _params = "r";
