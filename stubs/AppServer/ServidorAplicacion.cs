@@ -32,8 +32,8 @@ namespace AppServer
         static void Main(string[] args)
         {
             int _puerto = args.Length > 0 ? int.Parse(args[0]) : 8523;
-            Abrir(_puerto);
-            Console.WriteLine("Servidor de aplicación escuchando en net.tcp://localhost:" + _puerto + "/IKNmPrpleWCF");
+            ServiceHost _host = Abrir(_puerto);
+            Console.WriteLine("Servidor de aplicación escuchando en " + _host.Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
 
