@@ -15,7 +15,7 @@ namespace KNmPrpleBD
     [ComVisible(true)] 
     public interface IKNmPrple
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String pStServidor, String pStPuerto);
         int ProgramLogin([In] object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();
@@ -52,8 +52,8 @@ namespace KNmPrpleBD
         /// These hold the endpoint values last passed to Set_Appserver, so InicializaServer can
         /// rebuild the channel with the same endpoint.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
 
         /// <summary>
         /// This inactivity message replaces the exception text when a call times out and no retry
@@ -548,7 +548,7 @@ namespace KNmPrpleBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
 
             // The login reports connection errors by returning 0, so only a result of 1 stops the
             // retry here. With any other result, the caller goes on to retry its own operation.
@@ -561,13 +561,13 @@ namespace KNmPrpleBD
         /// Values are stored before the channel is created so later reconnects use the same
         /// endpoint.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
             // The previous channel is aborted once the new one exists, so its server session ends.
             IKNmPrpleWCF _anterior = com;
-            com = new ServiceWrapper<IKNmPrpleWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmPrpleWCF>(pStServidor, pStPuerto).Channel;
             if (_anterior != null) ((IClientChannel)_anterior).Abort();
         }
 
