@@ -59,23 +59,23 @@ namespace KNmPrpleBD
         /// This inactivity message replaces the exception text when a call times out and no retry
         /// is made.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public object AS_ApplyUpdates([MarshalAs(UnmanagedType.BStr), In] string ProviderName, [In] object Delta, [In] int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object _ao;
+            object _resultado;
 
             // FaultException derives from CommunicationException, so its catch must stay first.
             // Otherwise server-side faults would trigger a reconnect and retry. TimeoutException
             // is a separate type and needs its own catch.
             try
             {
-                _ao = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                _resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is returned as DBNull so the COM caller receives a Null variant
                 // rather than an Empty one.
-                if (_ao == null)
+                if (_resultado == null)
                     return System.DBNull.Value;
-                return _ao;
+                return _resultado;
             }
             catch (FaultException e)
             {
@@ -86,18 +86,18 @@ namespace KNmPrpleBD
                 // The channel is rebuilt, the user logs in again, and the call is retried once. An
                 // exception thrown by the retry is not caught here.
                 InicializaServer();
-                _ao = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (_ao == null)
+                _resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (_resultado == null)
                     return System.DBNull.Value;
-                return _ao;
+                return _resultado;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                _ao = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (_ao == null)
+                _resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (_resultado == null)
                     return System.DBNull.Value;
-                return _ao;
+                return _resultado;
             }
             catch (Exception e)
             {
@@ -111,7 +111,7 @@ namespace KNmPrpleBD
         /// </summary>
         public object AS_GetRecords([MarshalAs(UnmanagedType.BStr), In] string ProviderName, [In] int Count, out int RecsOut, [In] int Options, [MarshalAs(UnmanagedType.BStr), In] string CommandText, ref object Params, ref object OwnerData)
         {
-            object _go;
+            object _resultado;
             object[] _params;
 
             // The service contract takes a string, so a null CommandText is sent as an empty
@@ -127,11 +127,11 @@ namespace KNmPrpleBD
 
             try
             {
-                _go = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _params, ref OwnerData);
+                _resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _params, ref OwnerData);
                 // Params is handed back to the caller as an empty string. The parameters returned
                 // by the service in _params are not copied back.
                 Params = "";
-                return _go;
+                return _resultado;
             }
             catch (FaultException e)
             {
@@ -140,16 +140,16 @@ namespace KNmPrpleBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                _go = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _params, ref OwnerData);
+                _resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _params, ref OwnerData);
                 Params = "";
-                return _go;
+                return _resultado;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                _go = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _params, ref OwnerData);
+                _resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _params, ref OwnerData);
                 Params = "";
-                return _go;
+                return _resultado;
             }
             catch (Exception e)
             {
@@ -183,7 +183,7 @@ namespace KNmPrpleBD
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -208,7 +208,7 @@ namespace KNmPrpleBD
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -233,7 +233,7 @@ namespace KNmPrpleBD
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -258,7 +258,7 @@ namespace KNmPrpleBD
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -286,7 +286,7 @@ namespace KNmPrpleBD
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -349,9 +349,9 @@ namespace KNmPrpleBD
             try
             {
                 object[] _respuesta;
-                int _datos = com.Generic(_arreglo, out _respuesta);
+                int _resultado = com.Generic(_arreglo, out _respuesta);
                 pDataOUT = _respuesta;
-                return _datos;
+                return _resultado;
             }
             catch (FaultException e)
             {
@@ -359,11 +359,11 @@ namespace KNmPrpleBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -385,11 +385,11 @@ namespace KNmPrpleBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -409,11 +409,11 @@ namespace KNmPrpleBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -436,11 +436,11 @@ namespace KNmPrpleBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -462,11 +462,11 @@ namespace KNmPrpleBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -487,11 +487,11 @@ namespace KNmPrpleBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
