@@ -122,7 +122,7 @@ namespace KNmPrpleBD
             if (Params is DBNull) Params = "";
             // An array is passed through unchanged. Any other value is wrapped in a one-element
             // array.
-            if (Params is object[] && !(Params is DBNull)) _params = (object[])Params;
+            if (Params is object[]) _params = (object[])Params;
             else _params = new object[] { Params };
 
             try
@@ -373,11 +373,9 @@ namespace KNmPrpleBD
 
         public DateTime BuscarFechaServidor()
         {
-            DateTime _respuesta;
             try
             {
-                _respuesta = com.BuscarFechaServidor();
-                return _respuesta;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -453,8 +451,7 @@ namespace KNmPrpleBD
             try
             {
                 object[] _arreglo = (object[])pDataIN;
-                int _respuesta = com.GenerarRMT(_arreglo);
-                return _respuesta;
+                return com.GenerarRMT(_arreglo);
             }
             catch (FaultException e)
             {
